@@ -1,0 +1,26 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Builds the client channel to the application server: net.tcp, which gives the session the
+    /// contract requires, with no security, at net.tcp://{valueA}/{valueB}.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        /// <summary>
+        /// The channel created by the constructor.
+        /// </summary>
+        public T Channel { get; private set; }
+
+        /// <summary>
+        /// Creates the channel to the service valueB on the server valueA, given as host:port.
+        /// </summary>
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            Channel = factory.CreateChannel();
+        }
+    }
+}
