@@ -58,6 +58,14 @@ namespace KNmRanckServer
         }
 
         /// <summary>
+        /// Returns the text at position indice of the input, or null when there is none.
+        /// </summary>
+        static string Elemento(object[] pDataIN, int indice)
+        {
+            return pDataIN != null && pDataIN.Length > indice ? pDataIN[indice] as string : null;
+        }
+
+        /// <summary>
         /// Refuses a null or empty input with the operation's name.
         /// </summary>
         static void ExigirEntrada(bool vacia, string operacion)
@@ -74,8 +82,8 @@ namespace KNmRanckServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string user = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
-            string clave = pDataIN != null && pDataIN.Length > 1 ? pDataIN[1] as string : null;
+            string user = Elemento(pDataIN, 0);
+            string clave = Elemento(pDataIN, 1);
             Console.WriteLine("ProgramLogin " + user);
             if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(clave))
             {
@@ -203,7 +211,7 @@ namespace KNmRanckServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string sentencia = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
+            string sentencia = Elemento(pDataIN, 0);
             Registrar("EjecutarSQL", sentencia);
             if (string.IsNullOrEmpty(sentencia))
             {
