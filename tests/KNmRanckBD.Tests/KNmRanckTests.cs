@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KNmRanckBD;
 using KNmRanckServer;
 using Xunit;
@@ -44,9 +45,14 @@ namespace KNmRanckBD.Tests
     {
         readonly ServidorFixture servidor;
 
+        /// <summary>
+        /// Waits before each test until the stand-in has closed the last test's session: Mono's
+        /// net.tcp listener can lose a connection that arrives while it is closing another one.
+        /// </summary>
         public KNmRanckTests(ServidorFixture servidor)
         {
             this.servidor = servidor;
+            Thread.Sleep(250);
         }
 
         #region Apoyo
