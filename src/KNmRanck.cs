@@ -292,15 +292,15 @@ namespace KNmRanckBD
 
         /// <summary>
         /// Rebuilds the channel and repeats the last login. A login result of 1 is raised with the
-        /// server's error text. Because the login below swallows communication errors as 0, a
-        /// failed re-login goes unreported and the retried call then fails instead.
+        /// server's error text, and so is a re-login that could not reach the server (the login
+        /// below returns it as 0 with 0 as its data), so the call is not retried without a session.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(this.g_valueA, this.g_valueB);
 
             // g_data_out and g_Txterror are overwritten by every re-login.
-            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
 
         }
@@ -309,7 +309,11 @@ namespace KNmRanckBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // The previous channel is dropped without Close or Abort.
+            // The previous channel is aborted, so its session and socket are released at once.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IKNmRanckWCF>(valueA, valueB).Channel;
         }
 
