@@ -11,7 +11,7 @@ namespace KNmRanckBD
     [Guid("6D64A5F1-EFAB-4648-B60E-10747991A9A1")]
     public interface IKNmRanck
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         /// <summary>
         /// Returns 1 on a login failure. A lost connection is reported as 0 with the error text.
         /// </summary>

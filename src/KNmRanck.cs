@@ -35,8 +35,8 @@ namespace KNmRanckBD
         /// Endpoint arguments saved so InicializaServer can rebuild the channel without the caller
         /// supplying them again.
         /// </summary>
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_servidor = null;
+        string g_servicio = null;
 
         /// <summary>
         /// User-facing text appended to the exception type name when a timeout or lost connection
@@ -297,24 +297,24 @@ namespace KNmRanckBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_servidor, this.g_servicio);
 
             // g_data_out and g_Txterror are overwritten by every re-login.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
 
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_servicio = servicio;
 
             // The previous channel is aborted, so its session and socket are released at once.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<ServiceReference.IKNmRanckWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmRanckWCF>(servidor, servicio).Channel;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Builds the client channel to the application server: net.tcp, which gives the session the
-    /// contract requires, with no security, at net.tcp://{valueA}/{valueB}.
+    /// contract requires, with no security, at net.tcp://{servidor}/{servicio}.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -14,12 +14,12 @@ namespace KactusDiscovery
         public T Channel { get; private set; }
 
         /// <summary>
-        /// Creates the channel to the service valueB on the server valueA, given as host:port.
+        /// Creates the channel to the service servicio on the server servidor, given as host:port.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string servicio)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + servidor + "/" + servicio));
             Channel = factory.CreateChannel();
         }
     }
