@@ -340,8 +340,7 @@ namespace KNmRanckBD
                 g_data_in = p_data_in;
                 object[] datain = (object[])p_data_in;
                 object[] dataout;
-                int result;
-                result = com.ProgramLogin(datain, out dataout, out p_txtError);
+                int result = com.ProgramLogin(datain, out dataout, out p_txtError);
                 p_data_out = dataout;
                 return result;
             }
@@ -490,8 +489,7 @@ namespace KNmRanckBD
             try
             {
                 object[] data = (object[])pDataIN;
-                int result = com.GenerarRMT(data);
-                return result;
+                return com.GenerarRMT(data);
             }
             catch (FaultException ex)
             {
